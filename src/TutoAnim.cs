@@ -1,0 +1,79 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TutoAnim : MonoBehaviour {
+	public CanvasGroup 		c;
+	public RectTransform	centerBlock;
+
+	public Image			okay;
+
+	private	IEnumerator		ie_;
+
+	private IEnumerator ie(){
+		int w = 85;
+		// Block is 170 wide; height 85 * 1.25 * 2 = 212.5, truncated to 212.
+		int h = (int)(w * 1.25f * 2f);
+
+		// Block starts centered 100 units above its anchor, then falls to 0.
+		centerBlock.offsetMin = new Vector2( -w, 100 - h / 2 );
+		centerBlock.offsetMax = new Vector2(  w, 100 + h / 2 );
+
+		float tapparaitStart = Time.time;
+		while (Time.time-tapparaitStart < 0.5f)
+    	{
+			float f = Mathf.Clamp01( (Time.time - tapparaitStart) / 0.5f );
+
+			c.alpha = f;
+
+			yield return 1;
+		}
+		float tutombeStart = Time.time;
+		while (Time.time-tutombeStart < 1f)
+    	{
+			float f = Mathf.Clamp01( (Time.time - tutombeStart) / 1f );
+
+			centerBlock.offsetMin = new Vector2( -w, (1f-f)*100f - h / 2 );
+			centerBlock.offsetMax = new Vector2(  w, (1f-f)*100f + h / 2 );
+
+			yield return 1;
+		}
+
+		float tayokStart = Time.time;
+		while (Time.time-tayokStart < 0.5f)
+    	{
+			float f = Mathf.Clamp01( (Time.time - tayokStart) / 0.5f );
+
+			okay.color = new Color( 1, 1, 1 ,f );
+
+			yield return 1;
+		}
+
+		// Holds for half a second with the tile landed and okay shown.
+		float tattendStart = Time.time;
+		while (Time.time-tattendStart < 0.5f)
+    	{
+			float f = Mathf.Clamp01( (Time.time - tattendStart) / 0.5f );
+
+			yield return 1;
+		}
+
+		float tudisparaitStart = Time.time;
+		while (Time.time-tudisparaitStart < 0.5f)
+    	{
+			float f = Mathf.Clamp01( (Time.time - tudisparaitStart) / 0.5f );
+
+			c.alpha = 1f - f;
+			okay.color = new Color( 1, 1, 1 , 1f - f );
+
+			yield return 1;
+		}
+	}
+
+ 	private void Update(){
+		// Restarts the sequence each time it finishes, so the tutorial loops forever; one step
+		// runs per frame.
+		if (ie_ == null || ie_.MoveNext() == false)
+	        ie_ = ie();
+	}
+}
