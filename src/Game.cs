@@ -352,13 +352,9 @@ public partial class Game : MonoBehaviour, IEqualityComparer<Game.SnapShot>
                         r[x, y] = c.r;
                         colors[x, y] = c.color;
                     }
-                    // hashCode2 here is derived from hashCode and colours, not from roads.
-                    // Equality does not depend on it matching recomputeHash, because every cell is
-                    // compared.
-                    hashCode = hashCode * 27 + colors[x, y];
-                    hashCode2 = hashCode * 137 + colors[x, y];
                 }
             }
+            recomputeHash();
         }
 
         /// <summary>

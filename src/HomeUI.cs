@@ -68,6 +68,7 @@ public class HomeUI : MonoBehaviour {
 		SoundEventManager.I.PlayLoop(music, 0f, 0f);
 		
 		if(Globals.I.to_level) {
+			Globals.I.to_level = false;
 			LevelSelector.SetActive(true);
 			current_ui = LevelSelector;
 			MoreGamesCurtain.Hide();
@@ -225,9 +226,7 @@ public class HomeUI : MonoBehaviour {
 			int level = Globals.I.last_unlocked_global.val;
 			
 			if(!Globals.I.unlockedPack[Globals.I.current_pack * 2 + 1]) {
-				// The half threshold uses current_pack * 20 while level numbers use current_pack *
-				// 25, so the two only agree for pack 0.
-				if(Globals.I.last_unlocked_global.val >= 10 + Globals.I.current_pack * 20) {
+				if(Globals.I.last_unlocked_global.val >= 10 + Globals.I.current_pack * 25) {
 					// While the next half is still bought, the reached level is pulled back one so
 					// that the first locked button is not shown as selected.
 					level --;
@@ -260,7 +259,7 @@ public class HomeUI : MonoBehaviour {
 			int level = Globals.I.last_unlocked_global.val;
 			
 			if(!Globals.I.unlockedPack[(Globals.I.current_pack + 1) * 2]) {
-				if(Globals.I.last_unlocked_global.val >= 25 + Globals.I.current_pack * 20) {
+				if(Globals.I.last_unlocked_global.val >= 25 + Globals.I.current_pack * 25) {
 					level --;
 				}
 			}

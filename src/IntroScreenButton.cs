@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DrarevioIntroScreen.preHome;
+using static DrarevioIntroScreen.preHome;
 
 public class IntroScreenButton : MonoBehaviour
 {

@@ -1,0 +1,22 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// A bool stored in PlayerPrefs as 1 or 0.
+/// </summary>
+[Serializable]
+public class PlayerPreferenceBool {
+	public string key;
+	public bool defaultValue;
+
+	public event Action<bool> onchange;
+
+	public bool val {
+		get { return PlayerPrefs.GetInt(key, defaultValue ? 1 : 0) != 0; }
+		set {
+			PlayerPrefs.SetInt(key, value ? 1 : 0);
+			PlayerPrefs.Save();
+			if (onchange != null) onchange(value);
+		}
+	}
+}
