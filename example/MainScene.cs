@@ -34,7 +34,7 @@ public static partial class Scenes
 		game.OnGoodJobSFX = Sound("goodjob");
 		game.OnMoveHintSFX = Sound("hint_move");
 		game.spritesBuddy = new[] { Picture(t, "Buddy1"), Picture(t, "Buddy2") };
-		game.onGoodJob.AddListener(() => { gameUI.Win(false); gameUI.AddMoney(); });
+		game.onGoodJob.AddListener(() => { gameUI.Win(false); gameUI.AddMoney(); gameUI.ShowPub(); });
 		game.cellModel = CellModel();
 		game.generate = generate;
 		gameUI.GameScript = game;
@@ -60,8 +60,8 @@ public static partial class Scenes
 		gameUI.toggleSound = Toggle(gameUI.PauseUI.transform, "GameSound", on => gameUI.ChangeSFX());
 		gameUI.rtSound = (RectTransform)gameUI.toggleSound.transform;
 		gameUI.WinUI = Hidden(t, "Win");
-		Button(gameUI.WinUI.transform, "Next", gameUI.NextLevel);
-		Button(gameUI.WinUI.transform, "Retry", gameUI.DirtyRestart);
+		Button(gameUI.WinUI.transform, "Next", () => { gameUI.HidePub(); gameUI.NextLevel(); });
+		Button(gameUI.WinUI.transform, "Retry", () => { gameUI.HidePub(); gameUI.DirtyRestart(); });
 		Button(gameUI.WinUI.transform, "WinHome", gameUI.ReturnHome);
 		gameUI.coinsAmount = Label(gameUI.WinUI.transform, "CoinsWon").gameObject;
 		Label(t, "GameCoins").gameObject.AddComponent<TextPlayerPreferenceTransaction>();

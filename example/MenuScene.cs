@@ -31,7 +31,7 @@ public static partial class Scenes
 		home.CardGallery = Hidden(t, "CardGallery");
 		GameObject achievements = Hidden(t, "Achievements");
 		home.PopUpShop = Hidden(t, "PopUpShop");
-		Button(h, "Play", () => home.GoTo(home.LevelSelector));
+		Button(h, "Play", () => { home.GoTo(home.LevelSelector); home.HidePub(); });
 		Button(h, "Gallery", () => home.GoTo(home.CardGallery));
 		Button(h, "AchievementsButton", () => home.GoTo(achievements));
 		Button(h, "Shop", () => home.PopUpShop.SetActive(true));
@@ -43,7 +43,9 @@ public static partial class Scenes
 		home.toggleSound = Toggle(h, "SoundToggle", on => home.ChangeSFX());
 		home.toggleMusic = Toggle(h, "MusicToggle", on => home.ChangeMusic());
 		Add<LusterTwinkle>(h, "Star");
-		Add<InfiniteRotate>(h, "Sun").RotateZ = true;
+		InfiniteRotate sun = Add<InfiniteRotate>(h, "Sun");
+		sun.RotateZ = true;
+		sun.speed = 1;
 		Add<testenable>(h, "Debug");
 		Add<ButtonAnim>(h, "PlayAnim");
 		home.MoreGamesVeil = Hidden(t, "MoreGamesVeil");
@@ -56,7 +58,7 @@ public static partial class Scenes
 		home.vignettePack = new[] { Add<Toggle>(s, "PackVignette1"), Add<Toggle>(s, "PackVignette2"), Add<Toggle>(s, "PackVignette3") };
 		home.leftArrow = Picture(Button(s, "PreviousPack", home.PreviousPack).transform, "LeftArrow", "arrow_left");
 		home.rightArrow = Picture(Button(s, "NextPack", home.NextPack).transform, "RightArrow", "arrow_right");
-		Button(s, "Back", () => home.GoTo(home.Home));
+		Button(s, "Back", () => { home.GoTo(home.Home); home.DisplayPub(); });
 		Transform levels = Add<RectTransform>(s, "Levels");
 		home.levelButtons = new LevelButton[25];
 		for (int i = 0; i < 25; i++)
@@ -221,7 +223,7 @@ public static partial class Scenes
 
 	static NewCardUI Card(Transform parent)
 	{
-		NewCardUI card = Add<NewCardUI>(parent, "Card");
+		NewCardUI card = parent.gameObject.AddComponent<NewCardUI>();
 		card.BG = Picture(card.transform, "BG");
 		card.Char = Picture(card.transform, "Char");
 		card.Stamp = Panel(card.transform, "Stamp");

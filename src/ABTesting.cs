@@ -15,12 +15,11 @@ public class ABTesting : MonoBehaviour
 	{
 		get
 		{
-			// 0 doubles as "not loaded", so group 0 is read from PlayerPrefs again on every access
-			// and can be reassigned when the stored value is 0.
+			// 0 doubles as "not loaded", so group 0 is read from PlayerPrefs again on every access.
 			if (this.group_ == 0)
 			{
 				this.group_ = PlayerPrefs.GetInt("abtesting_group");
-				if (this.group_ == 0)
+				if (!PlayerPrefs.HasKey("abtesting_group"))
 				{
 					int num = 0;
 					int[] array = this.repartitions;

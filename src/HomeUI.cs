@@ -385,7 +385,7 @@ public class HomeUI : MonoBehaviour {
 		
 		// A gift needs both a different calendar day and at least 12 hours since the last one:
 		// 23:00 then 08:00 next day is only 9 hours and shows nothing.
-		if(Globals.I.last_gift.val.DayOfYear != System.DateTime.Now.DayOfYear) {
+		if(Globals.I.last_gift.val.Date != System.DateTime.Now.Date) {
 			if(Globals.I.last_gift.val.AddHours(12d) <= System.DateTime.Now) {
 				
 				// The rating popup is open, so the check is retried when it is answered. Listeners

@@ -157,8 +157,9 @@ public class RewardJobs
 			p.Run("tap Facebook");
 			Assert.Equal("Achievement unlocked: Social", Play.Text("Message"));
 			Assert.Contains("UnlockAchievement/res_achiev_social", PluginScript.Instance.tracked);
+			p.Run("wait 2");
 			Assert.Empty(PluginScript.Instance.achievmentsSent);
-			p.Run("wait 7");
+			p.Run("wait 5");
 			Assert.Equal(new[] { "submitAchievement/a_social" }, PluginScript.Instance.achievmentsSent);
 			p.Run("tap AchievementsButton", "wait 1.1");
 			AchievementUI ui = UnityEngine.Object.FindObjectOfType<AchievementUI>();

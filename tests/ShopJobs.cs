@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
@@ -207,6 +211,45 @@ public class ShopJobs
 			}
 			finally
 			{
+				File.Delete(cache);
+			}
+		}
+	}
+
+	[Fact]
+	public void J22_ServerListGzippedIsReadAndCached()
+	{
+		TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+		server.Start();
+		IWebProxy proxy = HttpClient.DefaultProxy;
+		using (Play p = new Play())
+		{
+			string cache = p.save + "cache.txt";
+			byte[] body = Ionic.Zlib.GZipStream.CompressString(Apps(p.save));
+			Task answer = Task.Run(() =>
+			{
+				using (TcpClient c = server.AcceptTcpClient())
+				using (NetworkStream s = c.GetStream())
+				{
+					s.Read(new byte[4096], 0, 4096);
+					byte[] head = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Encoding: gzip\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+					s.Write(head, 0, head.Length);
+					s.Write(body, 0, body.Length);
+				}
+			});
+			try
+			{
+				HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port);
+				p.Launch();
+				p.Run("tap ToMenu", "wait 1");
+				Assert.True(answer.Wait(5000));
+				Assert.NotNull(Curtain.banner1.texture);
+				Assert.Equal(Apps(p.save), File.ReadAllText(cache));
+			}
+			finally
+			{
+				HttpClient.DefaultProxy = proxy;
+				server.Stop();
 				File.Delete(cache);
 			}
 		}

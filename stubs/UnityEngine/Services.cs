@@ -122,11 +122,10 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Does the request at once: file:// from disk, http and https with a short timeout; error is set on failure.</summary>
+	/// <summary>Does the request at once: file:// from disk, http and https with a short timeout (through
+	/// HttpClient.DefaultProxy when one is set); error is set on failure.</summary>
 	public class WWW
 	{
-		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(3) };
-
 		public string error { get; private set; }
 		public byte[] bytes { get; private set; }
 		public Dictionary<string, string> responseHeaders { get; private set; }
@@ -155,6 +154,7 @@ namespace UnityEngine
 					bytes = File.ReadAllBytes(uri.LocalPath);
 					return;
 				}
+				using (HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(3) })
 				using (HttpResponseMessage r = client.GetAsync(uri).GetAwaiter().GetResult())
 				{
 					foreach (var h in r.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
