@@ -89,7 +89,7 @@ public class PartsJobs
 
 	/// <summary>Runs the start with the generator on until it has saved its first level into Resources/levels0 beside
 	/// the program, and hands the level saved last to check while the generated board is still shown.</summary>
-	public static void Generated(Action<Play, Game.LevelData> check)
+	internal static void Generated(Action<Play, Game.LevelData> check)
 	{
 		string file = Application.dataPath + "/Resources/levels0.txt";
 		File.Delete(file);

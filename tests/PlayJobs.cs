@@ -68,6 +68,48 @@ public class PlayJobs
 	}
 
 	[Fact]
+	public void J10_WinPaysUnlocksAndCounts()
+	{
+		using (Play p = new Play(progress: 1))
+		{
+			p.StartLevel(1);
+			Assert.False(Play.Game.goodjob);
+			p.SolveByDrags();
+			p.Run("wait 1");
+			Assert.True(Playing("walk"));
+			Assert.False(Play.Shown("Win"));
+			p.Run("wait 20");
+			Assert.True(Play.Shown("Win"));
+			Assert.Equal(10, Globals.I.coins.val);
+			Assert.Equal(2, Globals.I.last_unlocked_global.val);
+			Assert.Equal(1, Globals.I.a_fast.val);
+		}
+	}
+
+	[Fact]
+	public void J10_SixthLevelGivesAPostcardAndEveryFifthWinAsksForARating()
+	{
+		using (Play p = new Play(progress: 5))
+		{
+			p.StartLevel(5);
+			p.SolveByDrags();
+			p.Run("wait 20");
+			Assert.True(Play.Shown("GameCard"));
+			Assert.False(Play.Shown("Win"));
+			Assert.True(Globals.I.levelCardsUnlock[0]);
+			Assert.Equal(1, Globals.I.a_epistolary.val);
+			Globals.I.askcount_game.val = 4;
+			p.Run("tap GameCardClose", "tap Restart");
+			p.SolveByDrags();
+			p.Run("wait 20");
+			Assert.True(Play.Shown("Win"));
+			Assert.True(Play.Shown("GameAsk4Rate"));
+			Assert.Equal(1, Globals.I.a_sens.val);
+			Assert.Equal(1, Globals.I.a_expert.val);
+		}
+	}
+
+	[Fact]
 	public void J11_PauseLabelsAndDoesNotCountPausedTime()
 	{
 		using (Play p = new Play(progress: 1))
