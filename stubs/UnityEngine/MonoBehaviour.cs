@@ -23,7 +23,6 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(IEnumerator routine) { Engine.coroutines.ForEach(c => { if (c.routine == routine) c.done = true; }); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 
 		public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.Invocation { target = this, method = methodName, at = Time.time + time }); }
 	}
@@ -150,7 +149,6 @@ namespace UnityEngine
 				suspended--;
 				foreach (GameObject o in objects.GetRange(first, objects.Count - first))
 				{
-					o.scene = index;
 					if (o && o.transform.parent == null) Refresh(o);
 				}
 				if (op != null) op.isDone = true;

@@ -86,7 +86,6 @@ namespace UnityEngine
 		internal List<Component> components = new List<Component>();
 		internal bool active = true;
 		internal bool persistent;
-		internal int scene;
 
 		public GameObject() : this("New Game Object") { }
 
