@@ -9,8 +9,6 @@ using Xunit;
 /// <summary>The jobs J25 (small screen parts) and J26 (the level generator) of shared/JOBS.md, through the start.</summary>
 public class PartsJobs
 {
-	static readonly int[] dx = { -1, 1, 0, 0 }, dy = { 0, 0, -1, 1 };
-
 	static bool Playing(string sound) { return SoundEventManager.I.findcfg(new RefAudioClip { name = sound }).isPlaying; }
 
 	[Fact]
@@ -143,8 +141,8 @@ public class PartsJobs
 			Assert.False(g.Equals(solved, new Game.SnapShot(g)));
 			for (int i = colors.Count - 1; i >= 0; i--)
 			{
-				Assert.True(g.canMoveColor(colors[i], -dx[directions[i]], -dy[directions[i]]));
-				g.moveColor(colors[i], -dx[directions[i]], -dy[directions[i]]);
+				Assert.True(g.canMoveColor(colors[i], -Play.dx[directions[i]], -Play.dy[directions[i]]));
+				g.moveColor(colors[i], -Play.dx[directions[i]], -Play.dy[directions[i]]);
 			}
 			Assert.True(g.Equals(solved, new Game.SnapShot(g)));
 		}

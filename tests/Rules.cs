@@ -7,8 +7,6 @@ using Xunit;
 /// <summary>The rules that the project's issues name, beside the jobs' own tests.</summary>
 public class Rules
 {
-	static readonly int[] dx = { -1, 1, 0, 0 }, dy = { 0, 0, -1, 1 };
-
 	static AudioClipConfig Sound(string name) { return SoundEventManager.I.findcfg(new RefAudioClip { name = name }); }
 
 	// ---- levels ----
@@ -51,13 +49,13 @@ public class Rules
 			Game.SnapShot solved = new Game.SnapShot(g);
 			for (int i = 0; i < level.solution_color.Count; i++)
 			{
-				Assert.True(g.canMoveColor(level.solution_color[i], dx[level.solution_direction[i]], dy[level.solution_direction[i]]));
-				g.moveColor(level.solution_color[i], dx[level.solution_direction[i]], dy[level.solution_direction[i]]);
+				Assert.True(g.canMoveColor(level.solution_color[i], Play.dx[level.solution_direction[i]], Play.dy[level.solution_direction[i]]));
+				g.moveColor(level.solution_color[i], Play.dx[level.solution_direction[i]], Play.dy[level.solution_direction[i]]);
 			}
 			Assert.False(g.goodjob);
 			for (int i = level.solution_color.Count - 1; i >= 0; i--)
 			{
-				g.moveColor(level.solution_color[i], -dx[level.solution_direction[i]], -dy[level.solution_direction[i]]);
+				g.moveColor(level.solution_color[i], -Play.dx[level.solution_direction[i]], -Play.dy[level.solution_direction[i]]);
 			}
 			Assert.True(g.Equals(solved, new Game.SnapShot(g)));
 			Assert.True(g.goodjob);
@@ -81,8 +79,8 @@ public class Rules
 				Assert.True(Game.LevelData.isValid(l), "level " + n);
 				for (int i = l.solution_color.Count - 1; i >= 0; i--)
 				{
-					Assert.True(g.canMoveColor(l.solution_color[i], -dx[l.solution_direction[i]], -dy[l.solution_direction[i]]), "level " + n + " move " + i);
-					g.moveColor(l.solution_color[i], -dx[l.solution_direction[i]], -dy[l.solution_direction[i]]);
+					Assert.True(g.canMoveColor(l.solution_color[i], -Play.dx[l.solution_direction[i]], -Play.dy[l.solution_direction[i]]), "level " + n + " move " + i);
+					g.moveColor(l.solution_color[i], -Play.dx[l.solution_direction[i]], -Play.dy[l.solution_direction[i]]);
 				}
 				Assert.True(g.goodjob, "level " + n);
 			}

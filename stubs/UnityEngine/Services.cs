@@ -16,16 +16,16 @@ namespace UnityEngine
 
 	public enum KeyCode { None = 0, Escape = 27, Space = 32 }
 
-	/// <summary>Input as state that the host sets: a key press lasts one frame.</summary>
+	/// <summary>Input as state that the host sets: a key press lasts one frame. No mouse button is held: the host
+	/// delivers taps and drags as pointer events.</summary>
 	public static class Input
 	{
 		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 		public static int touchCount { get; set; }
-		public static bool mouseButton0 { get; set; }
 
 		public static void PressKey(KeyCode key) { keys.Add(key); }
 		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
-		public static bool GetMouseButton(int button) { return button == 0 && mouseButton0; }
+		public static bool GetMouseButton(int button) { return false; }
 	}
 
 	/// <summary>Kept in the file playerprefs.txt under Application.persistentDataPath (read on first use), written by Save.</summary>
