@@ -86,7 +86,7 @@ public static partial class Scenes
 		Button(gameUI.BuyHintUI.transform, "BuyHintClose", () => gameUI.BuyHintUI.SetActive(false));
 		gameUI.CardUI = Hidden(t, "GameCard");
 		Card(gameUI.CardUI.transform);
-		Button(gameUI.CardUI.transform, "GameCardClose", () => gameUI.CardUI.SetActive(false));
+		Button(gameUI.CardUI.transform, "GameCardClose", () => { gameUI.CardUI.SetActive(false); gameUI.Win(true); });
 		gameUI.PopUpCoins = Hidden(t, "GamePopUpCoins");
 		gameUI.txtAmountMissing = Label(gameUI.PopUpCoins.transform, "GameMissing");
 		Button(gameUI.PopUpCoins.transform, "GameCoinsToShop", gameUI.FromPopupToShop);

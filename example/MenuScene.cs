@@ -70,7 +70,8 @@ public static partial class Scenes
 			Set(b, "Sprites_Off", Arts("level_button", 3));
 			Set(b, "_tColors", new[] { Color.black, Color.white, new Color(1, 0.8f, 0) });
 			Set(b, "_outlines", new[] { b.gameObject.AddComponent<Outline>() });
-			b.giggle_curve = Curve();
+			// A shake: 0.5 is upright, 0 and 1 the two tilts.
+			b.giggle_curve = new AnimationCurve(new Keyframe(0, 0.5f), new Keyframe(0.25f, 0), new Keyframe(0.5f, 1), new Keyframe(0.75f, 0), new Keyframe(1, 0.5f));
 			home.levelButtons[i] = b;
 		}
 		home.topLock = Panel(s, "TopLock");

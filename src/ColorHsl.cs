@@ -169,7 +169,7 @@ public class ColorHsl
 		} else if (hueState < 5) {
 			r = oddPower;
 			b = chroma;
-		} else if (hueState < 6) {
+		} else if (hueState <= 6) {
 			r = chroma;
 			b = oddPower;
 		}

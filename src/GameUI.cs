@@ -193,10 +193,10 @@ public class GameUI : MonoBehaviour {
 
 	public void NextLevel(){
 		PluginScript.Instance.track("GoodJob/Next/"+(Globals.I.current_pack.ToString("000")+"/"+ Globals.I.current_level.ToString("000")));
-		// At the end of a pack half whose next half is locked, go home instead, unless this is the
-		// last pack.
+		// At the end of a pack half whose next half is locked, go home instead, unless this is level
+		// 24 of the last pack.
 		if (Globals.I.current_level == 9 && ! Globals.I.unlockedPack [Globals.I.current_pack * 2 + 1] || Globals.I.current_level == 24 && ! Globals.I.unlockedPack [(Globals.I.current_pack + 1) * 2]) {
-			if(Globals.I.current_pack + 1 < Globals.I.max_pack){
+			if(Globals.I.current_level == 9 || Globals.I.current_pack + 1 < Globals.I.max_pack){
 				ReturnHome ();
 				return;
 			}
@@ -261,8 +261,10 @@ public class GameUI : MonoBehaviour {
 			return;
 		// Pauses on resume from background, except over the win or tutorial screen or during a UI
 		// animation.
-		if (!statut && !ui.inAnim)
+		if (!statut && !ui.inAnim) {
 			Pause (true);
+			GameScript.OnPause ();
+		}
 	}
 
 	public void ShowPub(){

@@ -151,6 +151,8 @@ public class Jobs
 		{
 			p.Run("tap Play", "wait 1.1", "tap 5", "wait 0.5");
 			Assert.NotEqual(0f, Play.Find("5").transform.eulerAngles.z);
+			p.Run("wait 0.6");
+			Assert.Equal(0f, Play.Find("5").transform.eulerAngles.z);
 			p.Run("tap 2", "wait 0.1");
 			Assert.Equal("Main", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 			Assert.Equal(2, Globals.I.current_level);

@@ -16,7 +16,7 @@ public class PartsJobs
 	{
 		using (Play p = new Play(progress: 1))
 		{
-			Assert.Equal("Find the Road", Play.Text("Title"));
+			Assert.Equal("Road Puzzle", Play.Text("Title"));
 			Assert.Equal(Application.version, Play.Text("Version"));
 			ReplaceText title = Play.Find("Title").GetComponent<ReplaceText>();
 			title.toReplace = new[] { "%app%", "%like%" };
@@ -30,7 +30,7 @@ public class PartsJobs
 				smallest = Math.Min(smallest, star.localScale.x);
 				largest = Math.Max(largest, star.localScale.x);
 			}
-			Assert.Equal("Find the Road: Like us", Play.Text("Title"));
+			Assert.Equal("Road Puzzle: Like us", Play.Text("Title"));
 			Assert.True(smallest < 0.01f && largest > 0.9f, "the star twinkles between " + smallest + " and " + largest);
 			Globals.I.coins.val = 40;
 			p.Run("wait 0.5");
@@ -75,6 +75,7 @@ public class PartsJobs
 	{
 		Assert.Equal("HSL(0.000, 1.000, 0.500, 1.000)", new ColorHsl(new Color(1, 0, 0)).ToString());
 		Assert.Equal(150, new ColorHsl(new Color(0.2f, 0.6f, 0.4f)).h);
+		Assert.Equal(new Color(1, 0, 0), new ColorHsl(360, 1, 0.5f).getRGBColor());
 		foreach (Color c in new[] { new Color(0.9f, 0.3f, 0.6f, 0.5f), new Color(0.8f, 0.7f, 0.1f), new Color(0.2f, 0.6f, 0.4f), new Color(0.1f, 0.3f, 0.7f), new Color(0.5f, 0.5f, 0.5f) })
 		{
 			Color back = new ColorHsl(c).getRGBColor();

@@ -98,14 +98,17 @@ public class PlayJobs
 			Assert.False(Play.Shown("Win"));
 			Assert.True(Globals.I.levelCardsUnlock[0]);
 			Assert.Equal(1, Globals.I.a_epistolary.val);
+			p.Run("tap GameCardClose");
+			Assert.True(Play.Shown("Win"));
+			Assert.Equal(6, Globals.I.last_unlocked_global.val);
 			Globals.I.askcount_game.val = 4;
-			p.Run("tap GameCardClose", "tap Restart");
+			p.Run("tap Retry");
 			p.SolveByDrags();
 			p.Run("wait 20");
 			Assert.True(Play.Shown("Win"));
 			Assert.True(Play.Shown("GameAsk4Rate"));
-			Assert.Equal(1, Globals.I.a_sens.val);
-			Assert.Equal(1, Globals.I.a_expert.val);
+			Assert.Equal(2, Globals.I.a_sens.val);
+			Assert.Equal(2, Globals.I.a_expert.val);
 		}
 	}
 
@@ -125,6 +128,10 @@ public class PlayJobs
 			Assert.Equal(1, Globals.I.a_fast.val);
 			p.Run("tap Next", "wait 0.5", "background", "foreground");
 			Assert.True(Play.Shown("PauseMenu"));
+			p.Run("wait 1", "tap Resume", "wait 65");
+			p.SolveByDrags();
+			p.Run("wait 20");
+			Assert.Equal(1, Globals.I.a_fast.val);
 		}
 	}
 
@@ -144,13 +151,13 @@ public class PlayJobs
 			Assert.Equal(3, Globals.I.current_level);
 			Assert.True(Play.Game.Equals(Scrambled(Play.Level), new Game.SnapShot(Play.Game)), "next");
 
+			Globals.I.current_pack = 1;
 			Globals.I.current_level = 9;
 			p.Run("tap Restart");
 			p.SolveByDrags();
 			p.Run("wait 20", "tap Next", "wait 0.1");
 			Assert.True(Play.Shown("LevelSelector"), "locked half");
 
-			Globals.I.current_pack = 1;
 			Globals.I.current_level = 24;
 			HomeUI.I.LaunchLevel();
 			p.Run("wait 0.1");
