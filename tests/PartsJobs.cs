@@ -83,8 +83,8 @@ public class PartsJobs
 		}
 	}
 
-	/// <summary>A seed for which the generator's first board is small (4x5) and found at once.</summary>
-	public const int Seed = 26;
+	/// <summary>A seed for which the generator's first board is its widest (6x8), whose search stops at its time bound.</summary>
+	public const int Seed = 4;
 
 	/// <summary>Runs the start with the generator on until it has saved its first level into Resources/levels0 beside
 	/// the program, and hands the level saved last to check while the generated board is still shown.</summary>
@@ -122,8 +122,8 @@ public class PartsJobs
 			Assert.True(level.solution_color.Count > 1);
 			Assert.Equal(new Game.SnapShot(g).r, level.s.r);
 			Assert.Equal(new Game.SnapShot(g).colors, level.s.colors);
-			Assert.InRange(level.sizeX, 4, 6);
-			Assert.InRange(level.sizeY - level.sizeX, 1, 2);
+			Assert.Equal(6, level.sizeX);
+			Assert.Equal(8, level.sizeY);
 			Assert.True(g.goodjob);
 		});
 	}
