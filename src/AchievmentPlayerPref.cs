@@ -304,7 +304,7 @@ public class AchievmentPlayerPref : MonoBehaviour
 		
 		bool newconnect = AndroidPlugin.GameServices.isSignedIn();
 		// Loads achievements only on the transition to signed-in.
-		if (newconnect && !signedin)
+		if (newconnect != signedin)
 		{
 			signedin = newconnect;
 			if (newconnect)

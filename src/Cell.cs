@@ -174,7 +174,7 @@ public class Cell : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
 		
 		for (int i = 0; i < rs.Length; i++)
 		{
-			int j = UnityEngine.Random.Range(0, rs.Length);
+			int j = UnityEngine.Random.Range(i, rs.Length);
 			Road tmp = rs[i];
 			rs[i] = rs[j];
 			yield return rs[i];

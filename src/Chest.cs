@@ -37,12 +37,13 @@ public class Chest : MonoBehaviour {
 
 		CloseChest.SetActive (true);
 		OpenChest.SetActive (false);
+		EmptyChest.SetActive (false);
 		RayGO.SetActive (false);
 	}
 
 	public void OpenMe () {
 		// A chest already open, or no opens left, only swaps the button sound to cancel.
-		if (OpenChest.activeSelf || !HomeUI.CanOpenChest ()) {
+		if (OpenChest.activeSelf || EmptyChest.activeSelf || !HomeUI.CanOpenChest ()) {
 			GetComponent<AdvancedButton>().clipSound = cancel;
 			return;
 		}

@@ -64,8 +64,10 @@ public class ColorHsl
 		//calculate the lightness value
 		_l = sum/2.0f;
 		
-		//the max value now determines which offset to adopt
-		if (max == c.r)
+		//the max value now determines which offset to adopt; a gray has none
+		if (diff == 0)
+			hueOffset = 0.0f;
+		else if (max == c.r)
 			hueOffset = ((c.g - c.b) / diff) % 6.0f;
 		else if (max == c.g)
 			hueOffset = ((c.b - c.r) / diff) + 2.0f;

@@ -664,6 +664,7 @@ public partial class Game : MonoBehaviour, IEqualityComparer<Game.SnapShot>
         empties.ForEach(x =>
         {
             cache[x.x, x.y] = null;
+            Destroy(x.dudewalk.gameObject);
             Destroy(x.gameObject);
         });
         cells.RemoveAll(x => x.r == Cell.Road.Empty);

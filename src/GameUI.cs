@@ -104,8 +104,8 @@ public class GameUI : MonoBehaviour {
 		// 6 uses slot 0.
 		if (!fromHint && !fromcard && realLevel % 6 == 0 && !Globals.I.levelCardsUnlock [realLevel / 6 - 1]) {
 			Globals.I.levelCardsUnlock [realLevel / 6 - 1] = true;
-			UnlockNewPostCard ();
-			return;
+			if (UnlockNewPostCard ())
+				return;
 		}
 		if (!fromcard && !PluginUtils.shared.ask4Rate_never.val) {
 			// Compares before incrementing, so the rating prompt shows on every fifth win, then
@@ -229,21 +229,22 @@ public class GameUI : MonoBehaviour {
 		PluginUtils.shared.ask4Rate_never.val = true;
 	}
 
-	void UnlockNewPostCard(){
+	bool UnlockNewPostCard(){
 		List<int> toUnlock = new List<int> ();
 		for (int i = 0; i < Globals.I.cards.Length; i++) {
-			// Level rewards come only from cards neither bought nor gifted; with none left nothing
-			// happens.
+			// Level rewards come only from cards neither bought nor gifted; with none left the win
+			// goes on without a card.
 			if (!Globals.I.unlocked_postCard [i] && !Globals.I.cards[i].buyable && !Globals.I.cards[i].gift)
 				toUnlock.Add (i);
 		}
-		if(toUnlock.Count == 0)return;
+		if(toUnlock.Count == 0)return false;
 		int idCard = toUnlock [Random.Range (0, toUnlock.Count)];
 		Globals.PostCardSer p = Globals.I.cards [idCard];
 		Globals.I.unlocked_postCard [idCard] = true;
 		CardUI.SetActive (true);
 		CardUI.GetComponent<NewCardUI> ().AffectCard (p);
 		Globals.I.a_epistolary.val++;
+		return true;
 	}
 
 	public void FromPopupToShop(){

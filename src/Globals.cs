@@ -164,7 +164,7 @@ public class Globals : MonoBehaviour {
 			p.id = i;
 
 			int charIndex = i%chars.Length;
-			int bgIndex = i%(BG.Length + BGColors.Length- 1);
+			int bgIndex = (i/chars.Length)%(BG.Length + BGColors.Length- 1);
 
 			p.Char = chars[charIndex];
 			p.CharPos = PosChar[charIndex];

@@ -373,6 +373,10 @@ public class HomeUI : MonoBehaviour {
 	
 	private void CheckLastGift() {
 		
+		// A check waiting for the rating popup's answer runs once.
+		PluginUtils.shared.Ask4RateNoEvent.RemoveListener(CheckLastGift);
+		PluginUtils.shared.Ask4RateYesEvent.RemoveListener(CheckLastGift);
+		
 		// Before the first level is unlocked, or once opened is set, no gift is shown; the
 		// timestamp is still refreshed, pushing the next gift further away.
 		if((Globals.I.last_unlocked_global.val == 0) || Globals.I.opened) {
@@ -388,19 +392,14 @@ public class HomeUI : MonoBehaviour {
 		if(Globals.I.last_gift.val.Date != System.DateTime.Now.Date) {
 			if(Globals.I.last_gift.val.AddHours(12d) <= System.DateTime.Now) {
 				
-				// The rating popup is open, so the check is retried when it is answered. Listeners
-				// are added on every such call and never removed.
+				// The rating popup is open, so the check is retried when it is answered.
 				if(Ask4Rate.activeSelf) {
 					
 					// WAITING POPUP TO CLOSE
 					
-					PluginUtils.shared.Ask4RateNoEvent.AddListener(delegate {
-						CheckLastGift();
-					});
+					PluginUtils.shared.Ask4RateNoEvent.AddListener(CheckLastGift);
 					
-					PluginUtils.shared.Ask4RateYesEvent.AddListener(delegate {
-						CheckLastGift();
-					});
+					PluginUtils.shared.Ask4RateYesEvent.AddListener(CheckLastGift);
 				} else {
 					MoreGamesCurtain.Hide();
 					

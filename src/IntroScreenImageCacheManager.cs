@@ -86,8 +86,8 @@ public class IntroScreenImageCacheManager : MonoBehaviour
 			{
 				b = new byte[0];
 			}
-			FileStream fs = File.OpenRead(Application.persistentDataPath + "/imgcache/" + getFilename(url));
-			b = ReadFully(fs);
+			using (FileStream fs = File.OpenRead(Application.persistentDataPath + "/imgcache/" + getFilename(url)))
+				b = ReadFully(fs);
 			if (targetNotify != null)
 			{
 				targetNotify.SendMessage(callbackFunction, SendMessageOptions.DontRequireReceiver);

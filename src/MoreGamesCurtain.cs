@@ -186,9 +186,8 @@ public class MoreGamesCurtain : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 	{
 		System.Collections.Generic.List<string> set = new System.Collections.Generic.List<string> ();
 		// Each pass cuts off everything from the last "id" key onward after keeping that tail. The
-		// result is one chunk per record, collected from last to first, and the first record (with
-		// no second "id" after it) is never collected.
-		for (string check = "\"id\"", target = txt; target.IndexOf(check) != target.LastIndexOf(check); target = target.Remove(target.LastIndexOf(check)))
+		// result is one chunk per record, collected from last to first.
+		for (string check = "\"id\"", target = txt; target.IndexOf(check) >= 0; target = target.Remove(target.LastIndexOf(check)))
 		{
 			int index = target.IndexOf (check);
 			if (index != 0)
@@ -306,12 +305,14 @@ public class MoreGamesCurtain : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 
 	public static void Hide()
 	{
+		if (I == null) return;
 		// Hide during a running show animation snaps straight to the hidden position instead of
 		// queuing a second animation.
 		if (InAnim && I._show)
 		{
 			I.StopCoroutine(I._anim);
 			I._anim = null;
+			I._show = false;
 			Vector3 tmp = Vector3.zero;
 			tmp.y = I._Y + 150;
 			I.rt.anchoredPosition = tmp;
@@ -432,6 +433,7 @@ public class MoreGamesCurtain : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 			{
 				if (_anim != null)
 					StopCoroutine(_anim);
+				_anim = null;
 				_show = false;
 				Show();
 			}

@@ -109,6 +109,17 @@ public class PlayJobs
 			Assert.True(Play.Shown("GameAsk4Rate"));
 			Assert.Equal(2, Globals.I.a_sens.val);
 			Assert.Equal(2, Globals.I.a_expert.val);
+
+			// the next sixth level, with every level card already won, is won without one
+			for (int i = 0; i < Globals.I.cards.Length; i++)
+				if (!Globals.I.cards[i].buyable && !Globals.I.cards[i].gift) Globals.I.unlocked_postCard[i] = true;
+			Globals.I.current_level = 11;
+			p.Run("tap Retry");
+			p.SolveByDrags();
+			p.Run("wait 20");
+			Assert.False(Play.Shown("GameCard"));
+			Assert.True(Play.Shown("Win"));
+			Assert.Equal(12, Globals.I.last_unlocked_global.val);
 		}
 	}
 

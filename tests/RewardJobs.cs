@@ -76,6 +76,19 @@ public class RewardJobs
 	}
 
 	[Fact]
+	public void J15_AnEmptyChestOpenedTakesNoOtherOpen()
+	{
+		using (Play p = Back(DateTime.Now.AddDays(-2)))
+		{
+			Chests[0].Set(Chest.RewardType.EMPTY);
+			Chests[1].Set(Chest.RewardType.COINS4);
+			p.Run("tap Chest1", "tap GiftVideo", "tap Chest1", "tap Chest2");
+			Assert.Equal(1, Globals.I.a_toobad.val);
+			Assert.Equal(4, Globals.I.coins.val);
+		}
+	}
+
+	[Fact]
 	public void J15_NoGiftBeforeALevelNorWithin12HoursNorOverTheRatePrompt()
 	{
 		using (Play p = new Play())

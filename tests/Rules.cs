@@ -41,6 +41,15 @@ public class Rules
 	}
 
 	[Fact]
+	public void Level_GeneratorTriesEveryRoadShapeOnce()
+	{
+		UnityEngine.Random.InitState(PartsJobs.Seed);
+		List<Cell.Road> roads = new List<Cell.Road>();
+		for (IEnumerator<Cell.Road> e = Cell.ieRandRoads(); e.MoveNext(); ) roads.Add(e.Current);
+		Assert.Equal(6, roads.Distinct().Count());
+	}
+
+	[Fact]
 	public void Level_HowLongMovesForwardThenBackwardGiveTheSolvedBoard()
 	{
 		PartsJobs.Generated((p, level) =>

@@ -139,11 +139,11 @@ public class ShopJobs
 		}
 	}
 
-	/// <summary>A more-games list of four records (the parser skips the first), each with its own one-byte banner.</summary>
-	static string Apps(string folder)
+	/// <summary>A more-games list of that many records, each with its own one-byte banner.</summary>
+	static string Apps(string folder, int count = 4)
 	{
 		string list = "[";
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < count; i++)
 		{
 			string banner = Path.Combine(folder, "banner" + i);
 			File.WriteAllBytes(banner, new[] { (byte)i });
@@ -183,6 +183,19 @@ public class ShopJobs
 				Assert.Equal(670, CurtainY, 1);
 				p.Run("tap MoreGamesShow", "wait 1");
 				Assert.Equal(520, CurtainY, 1);
+				p.Run("swipe MoreGames 200 0", "tap MoreGamesHide");
+				Assert.Equal(670, CurtainY, 1);
+				p.Run("tap MoreGamesShow", "wait 1");
+				Assert.Equal(520, CurtainY, 1);
+
+				// a list of one game offers it, and a curtain opened while it settles opens again
+				File.WriteAllText(cache, Apps(p.save, 1));
+				p.Launch();
+				p.Run("tap ToMenu", "wait 0.1", "tap MoreGamesOpen", "wait 1");
+				Assert.False(MoreGamesCurtain.InAnim);
+				p.log.GetStringBuilder().Clear();
+				p.Run("tap Banner1");
+				Assert.Contains("OpenURL http://play.google.com/store/apps/details?id=com.example.game0", p.log.ToString());
 			}
 			finally
 			{
