@@ -150,7 +150,7 @@ public class AchievmentPlayerPref : MonoBehaviour
 	}
 	
 	[Serializable]
-	public class A : ObservableRoot
+	public class ObservableInt : ObservableRoot
 	{
 		public ScriptFieldIntObservable preference;
 
@@ -161,7 +161,7 @@ public class AchievmentPlayerPref : MonoBehaviour
 	}
 	
 	[Serializable]
-	public class B : ObservableRoot
+	public class ObservableArrayInt : ObservableRoot
 	{
 		public ScriptFieldPlayerPreferenceArrayInt preference;
 		public int index;
@@ -183,7 +183,7 @@ public class AchievmentPlayerPref : MonoBehaviour
 	}
 	
 	[Serializable]
-	public class C : ObservableRoot
+	public class ObservableArray2DInt : ObservableRoot
 	{
 		public ScriptFieldPlayerPreferenceArray2DInt preference;
 		public int index1, index2;
@@ -202,7 +202,7 @@ public class AchievmentPlayerPref : MonoBehaviour
 	}
 	
 	[Serializable]
-	public class D : ObservableRoot
+	public class ObservableBool : ObservableRoot
 	{
 		public ScriptFieldPlayerPreferenceBool preference;
 		
@@ -217,20 +217,20 @@ public class AchievmentPlayerPref : MonoBehaviour
 		}
 	}
 	
-	public List<A> observers;
-	public List<B> observersArrayInt;
-	public List<C> observersArray2DInt;
-	public List<D> observersBool;
+	public List<ObservableInt> observers;
+	public List<ObservableArrayInt> observersArrayInt;
+	public List<ObservableArray2DInt> observersArray2DInt;
+	public List<ObservableBool> observersBool;
 	
 	public IEnumerable<ObservableRoot> observables ()
 	{
-		foreach (A o in observers)
+		foreach (ObservableInt o in observers)
 			yield return o;
-		foreach (B o in observersArrayInt)
+		foreach (ObservableArrayInt o in observersArrayInt)
 			yield return o;
-		foreach (C o in observersArray2DInt)
+		foreach (ObservableArray2DInt o in observersArray2DInt)
 			yield return o;
-		foreach (D o in observersBool)
+		foreach (ObservableBool o in observersBool)
 			yield return o;
 	}
 		
@@ -244,13 +244,13 @@ public class AchievmentPlayerPref : MonoBehaviour
 		if (AndroidPlugin.Core.IsAmazon())
 			return;
 		
-		foreach (A a in observers)
+		foreach (ObservableInt a in observers)
 			a.preference.f.addObserver (a.onchange);
-		foreach (B a in observersArrayInt)
+		foreach (ObservableArrayInt a in observersArrayInt)
 			a.preference.f.onchange += a.onchange;
-		foreach (C a in observersArray2DInt)
+		foreach (ObservableArray2DInt a in observersArray2DInt)
 			a.preference.f.onchange += a.onchange;
-		foreach (D a in observersBool)
+		foreach (ObservableBool a in observersBool)
 			a.preference.f.onchange += a.onchange;
 	}
 
