@@ -85,9 +85,9 @@ public class Host
 	{
 		Game game = UnityEngine.Object.FindObjectOfType<Game>();
 		Cell cell = game == null ? null : game[x, y];
-		if (cell == null || !cell.c.blocksRaycasts) return "no cell to drag at " + x + "," + y + "\n";
+		if (cell == null || !cell.canvasGroup.blocksRaycasts) return "no cell to drag at " + x + "," + y + "\n";
 		Vector2 size = game.me.rect.size;
-		Vector2 step = new Vector2(dx * size.x / game.sizeX, dy * size.y / game.sizeY) * (cell.scaler.scaleFactor / 10);
+		Vector2 step = new Vector2(dx * size.x / game.sizeX, dy * size.y / game.sizeY) * (cell.canvas.scaleFactor / 10);
 		cell.OnBeginDrag(new PointerEventData());
 		for (int i = 0; i < 10; i++)
 		{

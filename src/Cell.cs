@@ -101,7 +101,7 @@ public class Cell : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
 			bloc.enabled = road_sprite;
 			road.enabled = road_sprite;
 			// An empty cell stops taking raycasts, so it can never start a drag.
-			c.blocksRaycasts = road_sprite;
+			canvasGroup.blocksRaycasts = road_sprite;
 			if (value != Road.Empty)
 				road.sprite = roads[(int)value];
 		}
@@ -182,35 +182,35 @@ public class Cell : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
 		}
 	}
 	
-	CanvasGroup c_;
+	CanvasGroup canvasGroup_;
 	
 	/// <summary>
 	/// Created on first use, so a cell with no CanvasGroup gains one the first time it is read.
 	/// </summary>
-	public CanvasGroup c
+	public CanvasGroup canvasGroup
 	{
 		get
 		{
-			if (c_ == null)
+			if (canvasGroup_ == null)
 			{
-				c_ = gameObject.AddComponent<CanvasGroup>();
-				c_.blocksRaycasts = true;
+				canvasGroup_ = gameObject.AddComponent<CanvasGroup>();
+				canvasGroup_.blocksRaycasts = true;
 			}
-			return c_;
+			return canvasGroup_;
 		}
 	}
 	
-	Canvas scaler_;
+	Canvas canvas_;
 	
-	public Canvas scaler
+	public Canvas canvas
 	{
 		get
 		{
-			if (scaler_ == null)
+			if (canvas_ == null)
 			{
-				scaler_ = GetComponentInParent<Canvas>();
+				canvas_ = GetComponentInParent<Canvas>();
 			}
-			return scaler_;
+			return canvas_;
 		}
 	}
 
@@ -233,7 +233,7 @@ public class Cell : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
 			// Cells go under draganddropRoot while dragging and back to origTransform in
 			// OnEndDrag. offsetMin and offsetMax are kept so a rejected move can be rolled back.
 			c.transform.SetParent(c.draganddropRoot);
-			c.c.blocksRaycasts = false;
+			c.canvasGroup.blocksRaycasts = false;
 		}
 	}
 	
@@ -282,7 +282,7 @@ public class Cell : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
 	
 	public void OnDrag(PointerEventData eventData)
 	{
-		Vector2 d = eventData.delta / scaler.scaleFactor;
+		Vector2 d = eventData.delta / canvas.scaleFactor;
 		
 		// Vertical and horizontal movement are tried separately, so a drag blocked on one axis can
 		// still slide along the other.
@@ -319,8 +319,7 @@ public class Cell : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
 			float sx = game.me.rect.size.x / game.sizeX;
 			// Cell width in UI units. For example, a 400-unit-wide board with sizeX 8 gives sx 50,
 			// and offsetMin.x 120 gives 2.4, so the ceiling index is ceil(2.3) = 3.
-			int px = Mathf.CeilToInt(rectTransform.offsetMin.x / sx - margin);
-			return px;
+			return Mathf.CeilToInt(rectTransform.offsetMin.x / sx - margin);
 		}
 	}
 	int pxFloor
@@ -328,8 +327,7 @@ public class Cell : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
 		get
 		{
 			float sx = game.me.rect.size.x / game.sizeX;
-			int px = Mathf.FloorToInt(rectTransform.offsetMin.x / sx + margin);
-			return px;
+			return Mathf.FloorToInt(rectTransform.offsetMin.x / sx + margin);
 		}
 	}
 	
@@ -338,8 +336,7 @@ public class Cell : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
 		get
 		{
 			float sy = game.me.rect.size.y / game.sizeY;
-			int py = Mathf.CeilToInt(rectTransform.offsetMin.y / sy -margin);
-			return py;
+			return Mathf.CeilToInt(rectTransform.offsetMin.y / sy -margin);
 		}
 	}
 	
@@ -348,8 +345,7 @@ public class Cell : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
 		get
 		{
 			float sy = game.me.rect.size.y / game.sizeY;
-			int py = Mathf.FloorToInt(rectTransform.offsetMin.y / sy + margin);
-			return py;
+			return Mathf.FloorToInt(rectTransform.offsetMin.y / sy + margin);
 		}
 	}
 	
@@ -358,8 +354,7 @@ public class Cell : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
 		get
 		{
 			float sy = game.me.rect.size.y / game.sizeY;
-			int py = Mathf.RoundToInt(rectTransform.offsetMin.y / sy);
-			return py;
+			return Mathf.RoundToInt(rectTransform.offsetMin.y / sy);
 		}
 	}
 	int px
@@ -367,8 +362,7 @@ public class Cell : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
 		get
 		{
 			float sx = game.me.rect.size.x / game.sizeX;
-			int px = Mathf.RoundToInt(rectTransform.offsetMin.x / sx);
-			return px;
+			return Mathf.RoundToInt(rectTransform.offsetMin.x / sx);
 		}
 	}
 	
@@ -380,7 +374,7 @@ public class Cell : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
 				continue;
 			
 			c.transform.SetParent(c.origTransform);
-			c.c.blocksRaycasts = true;
+			c.canvasGroup.blocksRaycasts = true;
 		}
 		
 		// Snaps to the nearest grid cell. The final move is checked again by the game, because the

@@ -1155,8 +1155,8 @@ public partial class Game : MonoBehaviour, IEqualityComparer<Game.SnapShot>
     {
         foreach (Cell c in cells)
         {
-            c.c.interactable = !locked;
-            c.c.blocksRaycasts = !locked;
+            c.canvasGroup.interactable = !locked;
+            c.canvasGroup.blocksRaycasts = !locked;
         }
     }
 

@@ -30,7 +30,7 @@ public class PlayJobs
 			Assert.Equal(size.x, size.y, 3);
 			p.Run("tap TutoOk", "wait " + (Play.Level.solution_color.Count * 0.6f + 2));
 			Assert.True(g.Equals(Scrambled(Play.Level), new Game.SnapShot(g)));
-			Assert.True(g.cells[0].c.blocksRaycasts);
+			Assert.True(g.cells[0].canvasGroup.blocksRaycasts);
 		}
 	}
 
