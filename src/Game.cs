@@ -456,8 +456,8 @@ public partial class Game : MonoBehaviour, IEqualityComparer<Game.SnapShot>
     /// </summary>
     public bool Equals(SnapShot a, SnapShot b)
     {
-        if (a.hashCode != (b.hashCode)) return false;
-        if (a.hashCode2 != (b.hashCode2)) return false;
+        if (a.hashCode != b.hashCode) return false;
+        if (a.hashCode2 != b.hashCode2) return false;
         for (int x = 0; x < a.sizeX; x++)
         {
             for (int y = 0; y < a.sizeY; y++)
@@ -705,8 +705,6 @@ public partial class Game : MonoBehaviour, IEqualityComparer<Game.SnapShot>
 
 
         // get number of steps
-        Dictionary<SnapShot, int> dico = new Dictionary<SnapShot,int>(this);
-        HashSet<SnapShot> known = new HashSet<SnapShot>(this);
         List<int> solution_color = new List<int>();
         List<int> solution_direction = new List<int>();
    
@@ -1116,8 +1114,7 @@ public partial class Game : MonoBehaviour, IEqualityComparer<Game.SnapShot>
     {
         // Elapsed pause time is added to timer, so paused time does not count toward the 60-second
         // check.
-        float t = UnityEngine.Time.time - startPause;
-        timer += t;
+        timer += UnityEngine.Time.time - startPause;
         onLevelResumed();
     }
 
