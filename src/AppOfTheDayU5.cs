@@ -11,8 +11,8 @@ public class AppOfTheDayU5: MonoBehaviour
 		get {
 			if (instance == null)
 			{
-				AppOfTheDayU5[] ss = FindObjectsOfType<AppOfTheDayU5>();
-				foreach (AppOfTheDayU5 s in ss)
+				AppOfTheDayU5[] found = FindObjectsOfType<AppOfTheDayU5>();
+				foreach (AppOfTheDayU5 s in found)
 				{
 					// Only a root-level instance is adopted, since DontDestroyOnLoad below applies
 					// to root objects.
@@ -22,9 +22,9 @@ public class AppOfTheDayU5: MonoBehaviour
 			}
 			if (instance == null)
 			{
-				GameObject obsoubs = new GameObject();
-				instance = obsoubs.AddComponent<AppOfTheDayU5>();
-				obsoubs.name = "App Of Day Manager";
+				GameObject manager = new GameObject();
+				instance = manager.AddComponent<AppOfTheDayU5>();
+				manager.name = "App Of Day Manager";
 			}
 			
 			DontDestroyOnLoad(instance);
@@ -72,12 +72,12 @@ public class AppOfTheDayU5: MonoBehaviour
 		{
 			// Expects 4 '§'-separated fields, where field 0 is ignored. Any other count is
 			// silently dropped.
-			string[] tt2 = AppOfDayParams.Split("§".ToCharArray());
-			if (tt2.Length == 4)
+			string[] fields = AppOfDayParams.Split("§".ToCharArray());
+			if (fields.Length == 4)
 			{
-				url = tt2[1];
-				idAppOfDay = tt2[2];
-				url2click = tt2[3];
+				url = fields[1];
+				idAppOfDay = fields[2];
+				url2click = fields[3];
 				StartCoroutine(loadAppOfTheDayIcon(url));				
 			}
 		}
@@ -243,9 +243,7 @@ public class AppOfTheDayU5: MonoBehaviour
 		yield return www;
 		if (www.error == null)
 		{
-			string txt = www.text;
-			
-			File.WriteAllText(Application.persistentDataPath + "/appofdayios", txt);
+			File.WriteAllText(Application.persistentDataPath + "/appofdayios", www.text);
 		}
 	}
 	
