@@ -85,8 +85,8 @@ public class MoreGamesCurtain : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 	private IEnumerator _anim;
 	private float _currentFactor;
 	private float _Y;
-	private int _gi;
-	private int n = 15;
+	private int _gameIndex;
+	private int settleFrames = 15;
 
 	/// <summary>
 	/// This also counts as animating when no instance exists, so the public handlers do nothing
@@ -115,7 +115,7 @@ public class MoreGamesCurtain : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 
 		games = new GameInfo[3];
 		StartCoroutine (LoadAppList ());
-		_gi = 0;
+		_gameIndex = 0;
 	}
 
 	IEnumerator LoadAppList()
@@ -201,11 +201,11 @@ public class MoreGamesCurtain : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 		for (int i = 0; i < 3 && set.Count > 0; ++i)
 		{
 			int index = Random.Range (0, set.Count);
-			string tmp = set [index];
+			string record = set [index];
 			set.RemoveAt(index);
-			string package = Extract (tmp, "\"package\"", 11, "\"publish\"", 2);
-			string url = Extract (tmp, "\"feature\"", 11, "\"category\"", 2);
-			string id_s = Extract (tmp, "\"id\"", 6, ",", 1);
+			string package = Extract (record, "\"package\"", 11, "\"publish\"", 2);
+			string url = Extract (record, "\"feature\"", 11, "\"category\"", 2);
+			string id_s = Extract (record, "\"id\"", 6, ",", 1);
 
 			int id;
 			if (package == null || url == null || id_s == null || !int.TryParse (id_s, out id))
@@ -251,10 +251,10 @@ public class MoreGamesCurtain : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 	public void PreviousBanner()
 	{
 		if (InAnim) return;
-		// Paging wraps over the three slots, so (_gi+1)%3 goes 0→1→2→0. The incoming image is
+		// Paging wraps over the three slots, so (_gameIndex+1)%3 goes 0→1→2→0. The incoming image is
 		// loaded into banner2 before it slides in.
-		banner2.texture = (games [(_gi + 1) % 3] != null) ? games [(_gi + 1) % 3].texture : null;
-		_gi = (_gi + 1) % 3;
+		banner2.texture = (games [(_gameIndex + 1) % 3] != null) ? games [(_gameIndex + 1) % 3].texture : null;
+		_gameIndex = (_gameIndex + 1) % 3;
 		_anim = AnimationPrevious ();
 		StartCoroutine (_anim);
 	}
@@ -263,8 +263,8 @@ public class MoreGamesCurtain : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 	{
 		if (InAnim) return;
 		// This steps backwards with wrap-around, so 0 goes to 2.
-		_gi = (_gi == 0) ? 2 : _gi - 1;
-		banner2.texture = (games [_gi] != null) ? games [_gi].texture : null;
+		_gameIndex = (_gameIndex == 0) ? 2 : _gameIndex - 1;
+		banner2.texture = (games [_gameIndex] != null) ? games [_gameIndex].texture : null;
 		_anim = AnimationNext ();
 		StartCoroutine (_anim);
 	}
@@ -292,9 +292,9 @@ public class MoreGamesCurtain : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 	public void OpenFile()
 	{
 		// Clicks that land during a swipe or slide are ignored, and so is an empty slot.
-		if (_anim != null || games [_gi] == null)
+		if (_anim != null || games [_gameIndex] == null)
 			return;
-		Application.OpenURL ("http://play.google.com/store/apps/details?id=" + System.Uri.EscapeDataString (games [_gi].package));
+		Application.OpenURL ("http://play.google.com/store/apps/details?id=" + System.Uri.EscapeDataString (games [_gameIndex].package));
 		Globals.I.a_more_games.val += 1;
 	}
 
@@ -372,12 +372,12 @@ public class MoreGamesCurtain : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 			yield return new WaitForEndOfFrame();
 		}
 		// After the slide the two banner references swap, so banner1 always names the visible one.
-		RectTransform _rt = banner1Transform;
+		RectTransform swapTransform = banner1Transform;
 		banner1Transform = banner2Transform;
-		banner2Transform = _rt;
-		RawImage _b = banner1;
+		banner2Transform = swapTransform;
+		RawImage swapImage = banner1;
 		banner1 = banner2;
-		banner2 = _b;
+		banner2 = swapImage;
 		_anim = null;
 	}
 
@@ -393,12 +393,12 @@ public class MoreGamesCurtain : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 			banner2Transform.anchoredPosition = Vector2.Lerp(fromPos2, Vector2.zero, _currentFactor);
 			yield return new WaitForEndOfFrame();
 		}
-		RectTransform _rt = banner1Transform;
+		RectTransform swapTransform = banner1Transform;
 		banner1Transform = banner2Transform;
-		banner2Transform = _rt;
-		RawImage _b = banner1;
+		banner2Transform = swapTransform;
+		RawImage swapImage = banner1;
 		banner1 = banner2;
-		banner2 = _b;
+		banner2 = swapImage;
 		_anim = null;
 	}
 
@@ -425,11 +425,11 @@ public class MoreGamesCurtain : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 			ShowMoreGames ();
 		// For the first 15 frames the height is recomputed while the layout settles. Then the
 		// curtain is forced through a fresh show.
-		if (n > 0)
+		if (settleFrames > 0)
 		{
-			n--;
+			settleFrames--;
 			SetHeight ();
-			if (n == 0)
+			if (settleFrames == 0)
 			{
 				if (_anim != null)
 					StopCoroutine(_anim);
