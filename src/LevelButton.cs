@@ -42,13 +42,13 @@ public class LevelButton : MonoBehaviour, IPointerClickHandler {
 	#region INTERNAL
 	public AnimationCurve giggle_curve;
 	
-	AdvancedButton _b;
-	AdvancedButton b { get {
+	AdvancedButton _button;
+	AdvancedButton button { get {
 			
-			if(_b == null)
-				_b = GetComponent<AdvancedButton>();
+			if(_button == null)
+				_button = GetComponent<AdvancedButton>();
 								
-			return _b;
+			return _button;
 		}
 	}
 	
@@ -65,7 +65,7 @@ public class LevelButton : MonoBehaviour, IPointerClickHandler {
 				
 					_Background_normal.sprite = Sprites_Off[0];
 					
-					b.spriteState = ssLocked;
+					button.spriteState = ssLocked;
 					
 					// Locked buttons hide their number; the color is still set so it is right when
 					// the number shows again.
@@ -82,7 +82,7 @@ public class LevelButton : MonoBehaviour, IPointerClickHandler {
 					
 					_Background_normal.sprite = Sprites_Off[1];
 					
-					b.spriteState = ssAvailable;
+					button.spriteState = ssAvailable;
 					
 					_Level.enabled = true;
 					
@@ -97,7 +97,7 @@ public class LevelButton : MonoBehaviour, IPointerClickHandler {
 					
 					_Background_normal.sprite = Sprites_Off[2];
 					
-					b.spriteState = ssSelected;
+					button.spriteState = ssSelected;
 					
 					_Level.enabled = true;
 					
@@ -113,16 +113,16 @@ public class LevelButton : MonoBehaviour, IPointerClickHandler {
 		}
 	}
 	
-	private int _l;
+	private int _levelIndex;
 	public int level {
 		get { 
 			
-			return _l;
+			return _levelIndex;
 		}
 		set { 
-			_l = value;
+			_levelIndex = value;
 			// Shown one-based: internal level 0 displays "1".
-			_Level.text = (_l + 1).ToString();
+			_Level.text = (_levelIndex + 1).ToString();
 		}
 	}
 	
@@ -145,15 +145,15 @@ public class LevelButton : MonoBehaviour, IPointerClickHandler {
 		
 		Transform t = transform;
 		
-		float _d = 0f;
+		float elapsed = 0f;
 		
-		while(_d < 1f) {
+		while(elapsed < 1f) {
 			
-			_d += Time.deltaTime;
+			elapsed += Time.deltaTime;
 			
 			// Shakes between +15 and -15 degrees on Z for one second, shaped by giggle_curve;
 			// rotation ends wherever the curve lands at 1.
-			t.transform.eulerAngles = Vector3.Lerp(new Vector3(0f, 0f, 15f), new Vector3(0f, 0f, -15f), giggle_curve.Evaluate(_d));
+			t.eulerAngles = Vector3.Lerp(new Vector3(0f, 0f, 15f), new Vector3(0f, 0f, -15f), giggle_curve.Evaluate(elapsed));
 			
 			yield return new WaitForEndOfFrame();
 		}
