@@ -236,15 +236,15 @@ public class HomeUI : MonoBehaviour {
 			for(int i = 0; i < 10; i ++) {
 				
 				// Pack 1, button 3 maps to global level 28.
-				int _l = i + Globals.I.current_pack * 25;
+				int globalLevel = i + Globals.I.current_pack * 25;
 				
 				LevelButton lb = levelButtons[i];
 				
-				if(_l == level) {
+				if(globalLevel == level) {
 					lb.state = LevelButton.ButtonState.SELECTED;
 					LastButton = lb;
 				} else {
-					lb.state = _l < level ? LevelButton.ButtonState.AVAILABLE : LevelButton.ButtonState.LOCKED;
+					lb.state = globalLevel < level ? LevelButton.ButtonState.AVAILABLE : LevelButton.ButtonState.LOCKED;
 				}
 			}
 		}
@@ -266,11 +266,11 @@ public class HomeUI : MonoBehaviour {
 			
 			for(int i = 10; i < 25; i ++) {
 				
-				int _l = i + Globals.I.current_pack * 25;
+				int globalLevel = i + Globals.I.current_pack * 25;
 				
 				LevelButton lb = levelButtons[i];
 				
-				if(_l == level) {
+				if(globalLevel == level) {
 					// A selected button found in the bottom half demotes any selection made in the
 					// top half, so at most one button stays SELECTED.
 					LastButton.state = LevelButton.ButtonState.AVAILABLE;
@@ -278,7 +278,7 @@ public class HomeUI : MonoBehaviour {
 					lb.state = LevelButton.ButtonState.SELECTED;
 					LastButton = lb;
 				} else {
-					lb.state = _l < level ? LevelButton.ButtonState.AVAILABLE : LevelButton.ButtonState.LOCKED;
+					lb.state = globalLevel < level ? LevelButton.ButtonState.AVAILABLE : LevelButton.ButtonState.LOCKED;
 				}
 			}
 		}
@@ -454,11 +454,11 @@ public class HomeUI : MonoBehaviour {
 		}
 		
 		// PICK RANDOM INDEX IN THIS LIST
-		int lastIndex = lockedNumbers[UnityEngine.Random.Range(0, lockedNumbers.Count)];
+		int cardIndex = lockedNumbers[UnityEngine.Random.Range(0, lockedNumbers.Count)];
 		
 		// UNLOCK IT
-		Globals.PostCardSer newPostCard = Globals.I.cards[lastIndex];
-		Globals.I.unlocked_postCard[lastIndex] = true;
+		Globals.PostCardSer newPostCard = Globals.I.cards[cardIndex];
+		Globals.I.unlocked_postCard[cardIndex] = true;
 		
 		NewCard.SetActive(true);
 		newCardTxt.text = TextManager.translate["res_newpostcard"];
