@@ -202,13 +202,13 @@ public class Globals : MonoBehaviour {
 			p.gift = (i >= deb) && (i < deb+totalGiftLength);
 			p.buyable = i >= totalGiftLength+deb;
 
-			int num = rest/3;
+			int tierSize = rest/3;
 
 			if(p.buyable)
 			{
-				if(i >= totalGiftLength+deb + (num*2))
+				if(i >= totalGiftLength+deb + (tierSize*2))
 					PriceManager.I.price_cards[i] = 40;
-				else if(i >= totalGiftLength+deb + num)
+				else if(i >= totalGiftLength+deb + tierSize)
 					PriceManager.I.price_cards[i] = 25;
 				else
 					PriceManager.I.price_cards[i] = 20;
