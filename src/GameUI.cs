@@ -140,10 +140,10 @@ public class GameUI : MonoBehaviour {
 	public void AddMoney(){
 		// A hint-solved level pays no coins.
 		if(fromHint){
-			coinsAmount.gameObject.SetActive(false);
+			coinsAmount.SetActive(false);
 			return;
 		};
-		coinsAmount.gameObject.SetActive(true);
+		coinsAmount.SetActive(true);
 		coinsAmount.GetComponent<Text>().text = "+"+PriceManager.I.reward_levels;
 		StartCoroutine (AmountWonIE ());
 		Globals.I.coins.val += PriceManager.I.reward_levels;
