@@ -8,9 +8,9 @@ public class TutoAnim : MonoBehaviour {
 
 	public Image			okay;
 
-	private	IEnumerator		ie_;
+	private	IEnumerator		sequence_;
 
-	private IEnumerator ie(){
+	private IEnumerator sequence(){
 		int w = 85;
 		// Block is 170 wide; height 85 * 1.25 * 2 = 212.5, truncated to 212.
 		int h = (int)(w * 1.25f * 2f);
@@ -19,19 +19,19 @@ public class TutoAnim : MonoBehaviour {
 		centerBlock.offsetMin = new Vector2( -w, 100 - h / 2 );
 		centerBlock.offsetMax = new Vector2(  w, 100 + h / 2 );
 
-		float tapparaitStart = Time.time;
-		while (Time.time-tapparaitStart < 0.5f)
+		float appearStart = Time.time;
+		while (Time.time-appearStart < 0.5f)
     	{
-			float f = Mathf.Clamp01( (Time.time - tapparaitStart) / 0.5f );
+			float f = Mathf.Clamp01( (Time.time - appearStart) / 0.5f );
 
 			c.alpha = f;
 
 			yield return 1;
 		}
-		float tutombeStart = Time.time;
-		while (Time.time-tutombeStart < 1f)
+		float fallStart = Time.time;
+		while (Time.time-fallStart < 1f)
     	{
-			float f = Mathf.Clamp01( (Time.time - tutombeStart) / 1f );
+			float f = Mathf.Clamp01( (Time.time - fallStart) / 1f );
 
 			centerBlock.offsetMin = new Vector2( -w, (1f-f)*100f - h / 2 );
 			centerBlock.offsetMax = new Vector2(  w, (1f-f)*100f + h / 2 );
@@ -39,10 +39,10 @@ public class TutoAnim : MonoBehaviour {
 			yield return 1;
 		}
 
-		float tayokStart = Time.time;
-		while (Time.time-tayokStart < 0.5f)
+		float okayStart = Time.time;
+		while (Time.time-okayStart < 0.5f)
     	{
-			float f = Mathf.Clamp01( (Time.time - tayokStart) / 0.5f );
+			float f = Mathf.Clamp01( (Time.time - okayStart) / 0.5f );
 
 			okay.color = new Color( 1, 1, 1 ,f );
 
@@ -50,18 +50,16 @@ public class TutoAnim : MonoBehaviour {
 		}
 
 		// Holds for half a second with the tile landed and okay shown.
-		float tattendStart = Time.time;
-		while (Time.time-tattendStart < 0.5f)
+		float holdStart = Time.time;
+		while (Time.time-holdStart < 0.5f)
     	{
-			float f = Mathf.Clamp01( (Time.time - tattendStart) / 0.5f );
-
 			yield return 1;
 		}
 
-		float tudisparaitStart = Time.time;
-		while (Time.time-tudisparaitStart < 0.5f)
+		float disappearStart = Time.time;
+		while (Time.time-disappearStart < 0.5f)
     	{
-			float f = Mathf.Clamp01( (Time.time - tudisparaitStart) / 0.5f );
+			float f = Mathf.Clamp01( (Time.time - disappearStart) / 0.5f );
 
 			c.alpha = 1f - f;
 			okay.color = new Color( 1, 1, 1 , 1f - f );
@@ -73,7 +71,7 @@ public class TutoAnim : MonoBehaviour {
  	private void Update(){
 		// Restarts the sequence each time it finishes, so the tutorial loops forever; one step
 		// runs per frame.
-		if (ie_ == null || ie_.MoveNext() == false)
-	        ie_ = ie();
+		if (sequence_ == null || sequence_.MoveNext() == false)
+	        sequence_ = sequence();
 	}
 }
