@@ -178,11 +178,7 @@ public class ColorHsl
 		
 		float addValue = _l - 0.5f * chroma;
 		
-		float rAdd = r + addValue;
-		float gAdd = g + addValue;
-		float bAdd = b + addValue;
-		
-		return new Color(rAdd, gAdd, bAdd, _a);
+		return new Color(r + addValue, g + addValue, b + addValue, _a);
 	}
 	
 	/// <summary>
