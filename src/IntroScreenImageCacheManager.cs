@@ -147,8 +147,7 @@ public class IntroScreenImageCacheManager : MonoBehaviour
 		if (Text == null)
 			return string.Empty;
 		StringBuilder TxtSB = new StringBuilder();
-		string TextLow = null;
-		TextLow = Text.Trim().ToLower();
+		string TextLow = Text.Trim().ToLower();
 
 		for (int i = 0; i <= TextLow.Length - 1; i++) {
 			char Ch = TextLow[i];
