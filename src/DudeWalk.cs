@@ -13,13 +13,13 @@ public class DudeWalk : MonoBehaviour
         public Sprite[] animations;
     }
     public DudeWalkSpriteSet[] spriteSets;
-    private int myspritesetnum;
+    private int spriteSetIndex;
 
     public Sprite[] animations
     {
         get
         {
-            return spriteSets[myspritesetnum].animations;
+            return spriteSets[spriteSetIndex].animations;
         }
     }
 
@@ -35,7 +35,7 @@ public class DudeWalk : MonoBehaviour
     public void init(int i)
     {
         // i must be a valid index into spriteSets, such as the value from PickBuddy.
-        myspritesetnum = i;
+        spriteSetIndex = i;
         img.sprite = animations[0];
     }
 
