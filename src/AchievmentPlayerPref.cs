@@ -70,7 +70,7 @@ public class AchievmentPlayerPref : MonoBehaviour
 			}
 		}
 		
-		Action exTask = null;
+		Action pendingTask = null;
 	
 		public void onchange (int v)
 		{
@@ -96,15 +96,15 @@ public class AchievmentPlayerPref : MonoBehaviour
 				}
 				// Each observer keeps at most one pending task; the previous one is removed before
 				// the new one is queued.
-				AchievmentPlayerPref.shared.unSchedule (exTask);
-				exTask = () => {						
+				AchievmentPlayerPref.shared.unSchedule (pendingTask);
+				pendingTask = () => {						
 					if (debug && AchievmentPlayerPref.shared.debug)
 					{
 						Debug.Log ("Envoie de l'achievment non incrémental : " + achievment + " => " + val);
 					}	
 					PluginScript.Instance.submitAchievement (achievment);
 				};
-				AchievmentPlayerPref.shared.schedule(exTask);
+				AchievmentPlayerPref.shared.schedule(pendingTask);
 			}
 			else if (incremental)
 			{
@@ -120,9 +120,9 @@ public class AchievmentPlayerPref : MonoBehaviour
 					Debug.Log ("on veut probablement envoyer un achievment : " + achievment + " => " + val);
 				}
 				
-				AchievmentPlayerPref.shared.unSchedule (exTask);
+				AchievmentPlayerPref.shared.unSchedule (pendingTask);
 				
-				exTask = () =>
+				pendingTask = () =>
 				{				
 					if (CollectionEventManager.achievments_step.ContainsKey (achievment))
 					{	
@@ -144,7 +144,7 @@ public class AchievmentPlayerPref : MonoBehaviour
 						}
 					}
 				};
-				AchievmentPlayerPref.shared.schedule(exTask);
+				AchievmentPlayerPref.shared.schedule(pendingTask);
 			}
 		}
 	}
