@@ -193,22 +193,22 @@ public class Globals : MonoBehaviour {
 			cards[i] = p;
 
 			int totalGiftLength = cards.Length/2;
-			int deb = cards.Length/5;
+			int giftStart = cards.Length/5;
 
-			int rest =  cards.Length-totalGiftLength-deb;
+			int rest =  cards.Length-totalGiftLength-giftStart;
 
-			Debug.Log(deb);
+			Debug.Log(giftStart);
 
-			p.gift = (i >= deb) && (i < deb+totalGiftLength);
-			p.buyable = i >= totalGiftLength+deb;
+			p.gift = (i >= giftStart) && (i < giftStart+totalGiftLength);
+			p.buyable = i >= totalGiftLength+giftStart;
 
 			int tierSize = rest/3;
 
 			if(p.buyable)
 			{
-				if(i >= totalGiftLength+deb + (tierSize*2))
+				if(i >= totalGiftLength+giftStart + (tierSize*2))
 					PriceManager.I.price_cards[i] = 40;
-				else if(i >= totalGiftLength+deb + tierSize)
+				else if(i >= totalGiftLength+giftStart + tierSize)
 					PriceManager.I.price_cards[i] = 25;
 				else
 					PriceManager.I.price_cards[i] = 20;
