@@ -3,7 +3,7 @@ using UnityEngine;
 public class InfiniteRotate : MonoBehaviour {
 	public bool clockwise;
 	public float speed;
-	private float _d;
+	private float _cycle;
 	public bool RotateX,RotateY,RotateZ;
 	void Start() {
 		if(!clockwise) {
@@ -16,15 +16,15 @@ public class InfiniteRotate : MonoBehaviour {
 	void LateUpdate() {
 		
 		if(clockwise) {
-			// _d wraps between 0 and 1 but is never read; the rotation below uses speed directly
+			// _cycle wraps between 0 and 1 but is never read; the rotation below uses speed directly
 			// as degrees per frame.
-			_d += Time.deltaTime / speed;
+			_cycle += Time.deltaTime / speed;
 		} else {
-			_d -= Time.deltaTime / speed;
+			_cycle -= Time.deltaTime / speed;
 		}
 		
-		if(_d > 1f) _d = 0f;
-		if(_d < 0f) _d = 1f;
+		if(_cycle > 1f) _cycle = 0f;
+		if(_cycle < 0f) _cycle = 1f;
 		
 		if(RotateX)
 			transform.Rotate(Vector3.right, speed);
