@@ -48,10 +48,10 @@ public class PostcardVignette : MonoBehaviour
             HomeUI.I.PopUpCoins.SetActive(true);
 
             // The missing amount is always positive here because coins < price.
-            int a = price - Globals.I.coins.val;
+            int missingCoins = price - Globals.I.coins.val;
 
             HomeUI.I.txtAmountMissing.text = TextManager.translate["res_missing"].Replace("%1s",
-                a.ToString());
+                missingCoins.ToString());
 
             btn.clipSound = click;
 
