@@ -11,7 +11,7 @@ public class ReplaceText : MonoBehaviour
 	private Text t {
 		get  {
 			if (_t == null) {
-				this._t = GetComponent<Text>();
+				_t = GetComponent<Text>();
 
 			}
 			return _t;
