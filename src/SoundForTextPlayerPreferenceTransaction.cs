@@ -6,7 +6,7 @@ public class SoundForTextPlayerPreferenceTransaction : MonoBehaviour {
 
 	void OnEnable(){
 		boundTo.onEndAnim			+= StopSfx;
-		boundTo.onStartAnim			+= Startfx;
+		boundTo.onStartAnim			+= StartSfx;
 	}
 
 	/// <summary>
@@ -14,7 +14,7 @@ public class SoundForTextPlayerPreferenceTransaction : MonoBehaviour {
 	/// </summary>
 	void OnDisable(){
 		boundTo.onEndAnim			-= StopSfx;
-		boundTo.onStartAnim			-= Startfx;
+		boundTo.onStartAnim			-= StartSfx;
 		SoundEventManager.I.StopLoop( sfx, -1.0f );
 	}
 
@@ -26,7 +26,7 @@ public class SoundForTextPlayerPreferenceTransaction : MonoBehaviour {
 	/// Only starts the loop if it is not already playing, so repeated animation starts do not
 	/// restart it.
 	/// </summary>
-	void Startfx( int a , int __ ){
+	void StartSfx( int from , int to ){
 		if ( SoundEventManager.I.findcfg(sfx).isPlaying == false )
 			SoundEventManager.I.PlayLoop( sfx, 0,0 );
 	}
