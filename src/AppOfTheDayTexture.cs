@@ -14,9 +14,7 @@ public class AppOfTheDayTexture : MonoBehaviour
 			return;			
 		}
 		
-		Button pButton;
-		
-	  	 pButton = GetComponent<Button>();
+	  	 Button pButton = GetComponent<Button>();
 	  	 // The click handler is attached to a Button on this object or, failing that, its parent.
 	  	 // The same goes for AdvancedButton.
 	  	 if (pButton == null)
@@ -29,9 +27,7 @@ public class AppOfTheDayTexture : MonoBehaviour
      		pButton.onClick.AddListener(AppOfTheDayU5.Instance.Clicked);
 		}
 		
-	  	AdvancedButton pButton2;
-		
-		pButton2 = GetComponent<AdvancedButton>();
+		AdvancedButton pButton2 = GetComponent<AdvancedButton>();
 		if (pButton2 == null)
 		{
 			pButton2 = transform.parent.GetComponent<AdvancedButton>();	
