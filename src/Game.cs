@@ -401,7 +401,7 @@ public partial class Game : MonoBehaviour, IEqualityComparer<Game.SnapShot>
             {
                 for (int c = 0; c < nColors; c++)
                 {
-                    for (int d = 0; d < 4; d++)
+                    for (int d = 0; d < dx.Length; d++)
                     {
                         if (s.possible(c, dx[d], dy[d]))
                         {
@@ -1016,7 +1016,7 @@ public partial class Game : MonoBehaviour, IEqualityComparer<Game.SnapShot>
             {
                 solution_color.Push(color);
 
-                for (int dd = 0; dd < 4; dd++)
+                for (int dd = 0; dd < dx.Length; dd++)
                 {
                     if (canMoveColor(color, dx[dd], dy[dd]))
                     {
